@@ -198,15 +198,9 @@ namespace ObvaRa
                 ArrayList list = new ArrayList();
                 IEnumerable<string> mydir = Directory.EnumerateFiles( path, "ak_??.tsl" );
                 IEnumerator<string> iterator = mydir.GetEnumerator();
-                iterator.MoveNext();
-                // Stops at the first null or empty Current; after the last file MoveNext returns
-                // false and Current is not a path, so the loop ends there, and with no match it
-                // adds nothing.
-                while( !string.IsNullOrEmpty( iterator.Current ) )
-                {
+                // MoveNext's result ends the loop: after the last file Current still holds its path.
+                while( iterator.MoveNext() )
                     list.Add( iterator.Current );
-                    iterator.MoveNext();
-                }
                 return list;
             }
 
