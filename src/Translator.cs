@@ -100,8 +100,14 @@ namespace ObvaRa
                 reader.XmlResolver = null;
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.Load( reader );
-                reader.Close();
+                try
+                {
+                    doc.Load( reader );
+                }
+                finally
+                {
+                    reader.Close();
+                }
                 foreach( XmlNode nodeCont in doc.DocumentElement.ChildNodes )
                 {
                     Hashtable temp = new Hashtable();
