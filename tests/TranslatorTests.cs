@@ -43,7 +43,7 @@ namespace ObvaRa.Tests
             }
 
         [Fact]
-        public void J1_ConstructorLoadsLanguageFileAndSetsCulture()
+        public void Constructor_LoadsLanguageFileAndSetsCulture()
             {
                 Write( "ak_ru.tsl", Context( "Main", Message( "File", "Файл" ) ) );
                 new Translator( prefix, "ru" );
@@ -53,7 +53,7 @@ namespace ObvaRa.Tests
             }
 
         [Fact]
-        public void J2_ConstructorTakesLanguageFromLang()
+        public void Constructor_TakesLanguageFromLang()
             {
                 Write( "ak_uk.tsl", Context( "Main", Message( "File", "Файл uk" ) ) );
                 string old = Environment.GetEnvironmentVariable( "LANG" );
@@ -72,7 +72,7 @@ namespace ObvaRa.Tests
             }
 
         [Fact]
-        public void J3_TranslateLooksUpTextWithinItsContext()
+        public void Translate_LooksUpTextWithinItsContext()
             {
                 Write( "ak_ru.tsl", Context( "Main", Message( "Open", "Открыть" ) ), Context( "Door", Message( "Open", "Открыта" ) ) );
                 new Translator( prefix, "ru" );
@@ -81,7 +81,7 @@ namespace ObvaRa.Tests
             }
 
         [Fact]
-        public void J4_SetFileReplacesTheTable()
+        public void SetFile_ReplacesTheTable()
             {
                 Write( "ak_ru.tsl", Context( "Main", Message( "File", "Файл" ) ) );
                 string other = Write( "other.tsl", Context( "Main", Message( "Exit", "Выход" ) ) );
@@ -92,7 +92,7 @@ namespace ObvaRa.Tests
             }
 
         [Fact]
-        public void J5_GetLangListListsOnlyPhraseFiles()
+        public void GetLangList_ListsOnlyPhraseFiles()
             {
                 Assert.Empty( Translator.GetLangList( dir ) );
                 Write( "ak_en.tsl" );
