@@ -202,8 +202,7 @@ namespace ObvaRa
         public static ArrayList GetLangList( string path )
             {
                 ArrayList list = new ArrayList();
-                IEnumerable<string> mydir = Directory.EnumerateFiles( path, "ak_??.tsl" );
-                IEnumerator<string> iterator = mydir.GetEnumerator();
+                IEnumerator<string> iterator = Directory.EnumerateFiles( path, "ak_??.tsl" ).GetEnumerator();
                 // MoveNext's result ends the loop: after the last file Current still holds its path.
                 while( iterator.MoveNext() )
                     list.Add( iterator.Current );
